@@ -146,10 +146,9 @@ namespace StringsResourceGeneratorTask
             if (!ReadXamlDocument(xamlFileName))
                 return false;
             string projectName = Path.GetFileNameWithoutExtension(BuildEngine.ProjectFileOfTaskNode);
-            // The default namespace is the project name plus the raw relative folder, e.g.
-            // "MyApp.Resources". A nested folder keeps its path separator, so this value is not
-            // dotted.
-            if (!UpdateCodeDocument(CodeTypeController.CodeFileName, projectName, projectName + "." + resourceRelativeFolderName, StringProperties))
+            // The default namespace is the project name plus the relative folder with its
+            // separators turned into dots, e.g. "MyApp.Res.Sub"; a file at the root gives "MyApp".
+            if (!UpdateCodeDocument(CodeTypeController.CodeFileName, projectName, string.Join(".", (projectName + "/" + resourceRelativeFolderName).Split(new[] { '/', '\\' }, StringSplitOptions.RemoveEmptyEntries)), StringProperties))
                 return false;
             return true;
         }
