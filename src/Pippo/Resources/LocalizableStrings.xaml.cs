@@ -41,6 +41,31 @@ namespace Pippo
 
         #endregion Static constructors
 
+        #region Public static properties
+
+
+public static string ApplicationTitle
+{
+    get { return GetString("ApplicationTitle"); }
+}
+
+
+
+public static string Greeting
+{
+    get { return GetString("Greeting"); }
+}
+
+
+
+public static string Farewell
+{
+    get { return GetString("Farewell"); }
+}
+
+
+        #endregion Public static properties
+
         #region Private static properties
 
         private static ResourceDictionary Resources
